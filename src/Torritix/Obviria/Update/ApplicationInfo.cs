@@ -1,0 +1,9 @@
+namespace Torritix.Obviria.Update
+{
+    /// <summary>
+    /// The application that a notification is about.
+    /// </summary>
+    public class ApplicationInfo
+    {
+    }
+}

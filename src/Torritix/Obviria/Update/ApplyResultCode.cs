@@ -1,0 +1,10 @@
+namespace Torritix.Obviria.Update
+{
+    /// <summary>
+    /// Result of applying an update.
+    /// </summary>
+    public enum ApplyResultCode
+    {
+        UnknownError
+    }
+}

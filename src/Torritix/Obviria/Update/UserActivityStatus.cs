@@ -1,0 +1,11 @@
+namespace Torritix.Obviria.Update
+{
+    /// <summary>
+    /// Whether a user activity started or ended.
+    /// </summary>
+    public enum UserActivityStatus
+    {
+        Started,
+        Ended
+    }
+}

@@ -1,0 +1,12 @@
+namespace Torritix.Obviria.Update
+{
+    /// <summary>
+    /// The user activity that holds an update back.
+    /// </summary>
+    public enum UserActivityType
+    {
+        None,
+        Conference,
+        WindowsUpdate
+    }
+}
