@@ -1,5 +1,4 @@
 using System;
-using Torritix.Obviria.Configuration.Provider;
 
 namespace Torritix.Obviria.Configuration
 {
@@ -8,11 +7,11 @@ namespace Torritix.Obviria.Configuration
     /// </summary>
     public class ConfigHandler
     {
-        private readonly CacheProvider _provider;
+        private readonly Type _type;
 
-        internal ConfigHandler(CacheProvider provider)
+        internal ConfigHandler(Type type)
         {
-            _provider = provider;
+            _type = type;
         }
 
         /// <summary>
@@ -21,7 +20,7 @@ namespace Torritix.Obviria.Configuration
         /// </summary>
         public T Get<T>(T defaultValue, string key, string memberName)
         {
-            object value = _provider.GetValue(key);
+            object value = ConfigManager.GetProvider(_type).GetValue(key);
             return value == null ? defaultValue : (T)Convert.ChangeType(value, typeof(T));
         }
     }

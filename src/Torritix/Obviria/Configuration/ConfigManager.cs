@@ -5,11 +5,11 @@ using Torritix.Obviria.Configuration.Provider;
 namespace Torritix.Obviria.Configuration
 {
     /// <summary>
-    /// Keeps the configuration handler of each configured type.
+    /// Keeps the configuration provider of each configured type.
     /// </summary>
     public static class ConfigManager
     {
-        private static readonly Dictionary<Type, ConfigHandler> _Handlers = new Dictionary<Type, ConfigHandler>();
+        private static readonly Dictionary<Type, CacheProvider> _Providers = new Dictionary<Type, CacheProvider>();
 
         /// <summary>
         /// Configures type to read through provider; replace lets it override an earlier
@@ -17,24 +17,29 @@ namespace Torritix.Obviria.Configuration
         /// </summary>
         public static void Configure(Type type, CacheProvider provider, bool replace)
         {
-            lock (_Handlers)
+            lock (_Providers)
             {
-                if (replace || !_Handlers.ContainsKey(type))
+                if (replace || !_Providers.ContainsKey(type))
                 {
-                    _Handlers[type] = new ConfigHandler(provider);
+                    _Providers[type] = provider;
                 }
             }
         }
 
         /// <summary>
-        /// The handler of type, or null when it is not configured.
+        /// The handler of type; it reads through the provider configured for type at the time of
+        /// each read.
         /// </summary>
         public static ConfigHandler GetHandler(Type type)
         {
-            lock (_Handlers)
+            return new ConfigHandler(type);
+        }
+
+        internal static CacheProvider GetProvider(Type type)
+        {
+            lock (_Providers)
             {
-                _Handlers.TryGetValue(type, out ConfigHandler handler);
-                return handler;
+                return _Providers[type];
             }
         }
     }
