@@ -58,7 +58,7 @@ namespace UserActivityMonitor.Tests
                 .Save(Path.Combine(_dir, log.Replace("/", "%4") + ".xml"));
         }
 
-        public void Dispose()
+        public virtual void Dispose()
         {
             foreach (string key in new[] { ServiceKey, PauseKey, RebootRequiredKey })
             {
