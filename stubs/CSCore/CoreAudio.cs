@@ -43,15 +43,20 @@ namespace CSCore.CoreAudioAPI
         public void Dispose() { }
     }
 
-    public class MMDeviceCollection : IEnumerable<MMDevice>, IDisposable
+    public class ItemCollection<T> : IEnumerable<T>, IDisposable
     {
-        private readonly List<MMDevice> _devices;
+        private readonly List<T> _items;
 
-        internal MMDeviceCollection(List<MMDevice> devices) { _devices = devices; }
+        internal ItemCollection(List<T> items) { _items = items; }
 
-        public IEnumerator<MMDevice> GetEnumerator() => _devices.GetEnumerator();
+        public IEnumerator<T> GetEnumerator() => _items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
         public void Dispose() { }
+    }
+
+    public class MMDeviceCollection : ItemCollection<MMDevice>
+    {
+        internal MMDeviceCollection(List<MMDevice> devices) : base(devices) { }
     }
 
     public class AudioSessionManager2 : IDisposable
@@ -67,15 +72,9 @@ namespace CSCore.CoreAudioAPI
         public void Dispose() { }
     }
 
-    public class AudioSessionEnumerator : IEnumerable<AudioSessionControl>, IDisposable
+    public class AudioSessionEnumerator : ItemCollection<AudioSessionControl>
     {
-        private readonly List<AudioSessionControl> _sessions;
-
-        internal AudioSessionEnumerator(List<AudioSessionControl> sessions) { _sessions = sessions; }
-
-        public IEnumerator<AudioSessionControl> GetEnumerator() => _sessions.GetEnumerator();
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-        public void Dispose() { }
+        internal AudioSessionEnumerator(List<AudioSessionControl> sessions) : base(sessions) { }
     }
 
     public class AudioSessionControl : ComObject

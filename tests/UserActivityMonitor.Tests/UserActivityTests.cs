@@ -55,17 +55,11 @@ namespace UserActivityMonitor.Tests
         {
             SetService("Running", "Manual", OwnProcessId);
 
-            Assert.True(_userActivity.IsUserActivityInProgress());
-            Assert.True(_userActivity.IsUserActivityInProgress(out UserActivityType type));
-            Assert.Equal(UserActivityType.WindowsUpdate, type);
-            Assert.True(_userActivity.IsUserActivityInProgress(out ExtensibleApplyResultCode applyCode));
-            Assert.Equal(ExtensibleApplyResultCode.UserActivityWindowsUpdate, applyCode);
-            Assert.True(_userActivity.IsUserActivityInProgress(out DownloadResultCode downloadCode));
-            Assert.Equal(DownloadResultCode.UserActivityWindowsUpdate, downloadCode);
+            AssertActivity(true, UserActivityType.WindowsUpdate, ExtensibleApplyResultCode.UserActivityWindowsUpdate, DownloadResultCode.UserActivityWindowsUpdate);
 
-            Assert.False(_userActivity.IsUserActivityInProgress(out applyCode, true));
+            Assert.False(_userActivity.IsUserActivityInProgress(out ExtensibleApplyResultCode applyCode, true));
             Assert.Equal(ExtensibleApplyResultCode.UnknownError, applyCode);
-            Assert.False(_userActivity.IsUserActivityInProgress(out downloadCode, true));
+            Assert.False(_userActivity.IsUserActivityInProgress(out DownloadResultCode downloadCode, true));
             Assert.Equal(DownloadResultCode.UnknownError, downloadCode);
         }
 
@@ -74,13 +68,18 @@ namespace UserActivityMonitor.Tests
         {
             SetService("Stopped", "Manual", OwnProcessId);
 
-            Assert.False(_userActivity.IsUserActivityInProgress());
-            Assert.False(_userActivity.IsUserActivityInProgress(out UserActivityType type));
-            Assert.Equal(UserActivityType.None, type);
-            Assert.False(_userActivity.IsUserActivityInProgress(out ExtensibleApplyResultCode applyCode));
-            Assert.Equal(ExtensibleApplyResultCode.UnknownError, applyCode);
-            Assert.False(_userActivity.IsUserActivityInProgress(out DownloadResultCode downloadCode));
-            Assert.Equal(DownloadResultCode.UnknownError, downloadCode);
+            AssertActivity(false, UserActivityType.None, ExtensibleApplyResultCode.UnknownError, DownloadResultCode.UnknownError);
+        }
+
+        private void AssertActivity(bool busy, UserActivityType type, ExtensibleApplyResultCode applyCode, DownloadResultCode downloadCode)
+        {
+            Assert.Equal(busy, _userActivity.IsUserActivityInProgress());
+            Assert.Equal(busy, _userActivity.IsUserActivityInProgress(out UserActivityType actualType));
+            Assert.Equal(type, actualType);
+            Assert.Equal(busy, _userActivity.IsUserActivityInProgress(out ExtensibleApplyResultCode actualApplyCode));
+            Assert.Equal(applyCode, actualApplyCode);
+            Assert.Equal(busy, _userActivity.IsUserActivityInProgress(out DownloadResultCode actualDownloadCode));
+            Assert.Equal(downloadCode, actualDownloadCode);
         }
     }
 }
