@@ -59,11 +59,15 @@ namespace UserActivityMonitor.Tests
             Assert.True(_userActivity.IsServiceAvailable());
             _monitor.CurrentServiceState = ServiceStateMonitor.ServiceStates.Running;
             Assert.True(_userActivity.IsServiceAvailable());
+            SetService("Running", "Manual", OwnProcessId);
+            WriteLog("System", (44, DateTime.Now, ""));
+            UserActivity.EnableRaisingEventsForUserActivity();
 
             UserActivity.EnableRaisingEventsForServiceAvailability();
 
             Assert.True(_ended.Wait(70000));
             Assert.Throws<NullReferenceException>(() => UserActivity.DisableRaisingEventsForServiceAvailability());
+            UserActivity.DisableRaisingEventsForUserActivity();
         }
 
         public override void Dispose()

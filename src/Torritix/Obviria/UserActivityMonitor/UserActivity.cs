@@ -17,6 +17,7 @@ namespace Torritix.Obviria.UserActivityMonitor
         private static readonly ServiceStateMonitor _monitor = StateMonitorFactory.GetInstance();
         private const int TIMER_INTERVAL = 60000;
         private static System.Timers.Timer _timer;
+        private static System.Timers.Timer _serviceTimer;
         public static event EventHandler UserActivityEndedEvent;
 
         /// <summary>
@@ -116,8 +117,7 @@ namespace Torritix.Obviria.UserActivityMonitor
         /// </summary>
         public static void EnableRaisingEventsForUserActivity()
         {
-            // Both the activity and the service-availability timers share _timer, so whichever
-            // enable call runs first wins and the second does nothing.
+            // A second enable call while polling is active does nothing.
             if (_timer == null)
             {
                 _timer = new System.Timers.Timer(TIMER_INTERVAL);
@@ -186,11 +186,11 @@ namespace Torritix.Obviria.UserActivityMonitor
         /// </summary>
         public static void EnableRaisingEventsForServiceAvailability()
         {
-            if (_timer == null)
+            if (_serviceTimer == null)
             {
-                _timer = new System.Timers.Timer(TIMER_INTERVAL);
-                _timer.Elapsed += new ElapsedEventHandler(Notification_Timer);
-                _timer.Start();
+                _serviceTimer = new System.Timers.Timer(TIMER_INTERVAL);
+                _serviceTimer.Elapsed += new ElapsedEventHandler(Notification_Timer);
+                _serviceTimer.Start();
             }
         }
 
@@ -199,10 +199,10 @@ namespace Torritix.Obviria.UserActivityMonitor
         /// </summary>
         public static void DisableRaisingEventsForServiceAvailability()
         {
-            _timer.Elapsed -= new ElapsedEventHandler(Notification_Timer);
-            _timer.Stop();
-            _timer.Dispose();
-            _timer = null;
+            _serviceTimer.Elapsed -= new ElapsedEventHandler(Notification_Timer);
+            _serviceTimer.Stop();
+            _serviceTimer.Dispose();
+            _serviceTimer = null;
         }
 
         /// <summary>
