@@ -18,7 +18,7 @@ namespace CSCore.CoreAudioAPI
 
     public enum AudioSessionState { AudioSessionStateInactive, AudioSessionStateActive, AudioSessionStateExpired }
 
-    public class MMDevice
+    public class MMDevice : ComObject
     {
         internal DataFlow DataFlow;
         internal DeviceState DeviceState;
@@ -98,11 +98,13 @@ namespace CSCore.CoreAudioAPI
 
 namespace CSCore.Win32
 {
-    public class ComObject
+    public class ComObject : IDisposable
     {
         /// <summary>
         /// The same object seen as another of its interfaces.
         /// </summary>
         public T QueryInterface<T>() where T : ComObject => (T)this;
+
+        public void Dispose() { }
     }
 }

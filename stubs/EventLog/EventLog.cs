@@ -54,7 +54,7 @@ namespace System.Diagnostics.Eventing.Reader
         }
     }
 
-    public class EventRecord
+    public class EventRecord : IDisposable
     {
         private readonly XElement _event;
 
@@ -79,6 +79,8 @@ namespace System.Diagnostics.Eventing.Reader
         {
             return (string)Child(_event, "RenderingInfo", "Message");
         }
+
+        public void Dispose() { }
 
         private static XElement Child(XElement element, params string[] names)
         {

@@ -2,13 +2,14 @@
 // SELECT <properties> FROM Win32_Service WHERE Name='<name>' is answered from the registry key
 // HKLM\SYSTEM\CurrentControlSet\Services\<name>: one object whose properties are that key's values
 // of the same names, DWORDs as uint; no key, no object.
+using System.Collections;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using Microsoft.Win32;
 
 namespace System.Management
 {
-    public class ManagementObjectSearcher
+    public class ManagementObjectSearcher : IDisposable
     {
         private static readonly Regex _ServiceQuery = new Regex(@"^SELECT (.+) FROM Win32_Service WHERE Name='([^']*)'$", RegexOptions.IgnoreCase);
 
@@ -19,7 +20,7 @@ namespace System.Management
             _query = query;
         }
 
-        public ManagementObject[] Get()
+        public ManagementObjectCollection Get()
         {
             Match match = _ServiceQuery.Match(_query);
             if (!match.Success)
@@ -30,7 +31,7 @@ namespace System.Management
             {
                 if (key == null)
                 {
-                    return new ManagementObject[0];
+                    return new ManagementObjectCollection();
                 }
                 var properties = new Dictionary<string, object>();
                 foreach (string name in match.Groups[1].Value.Split(','))
@@ -38,12 +39,28 @@ namespace System.Management
                     object value = key.GetValue(name.Trim());
                     properties[name.Trim()] = value is int dword ? unchecked((uint)dword) : value;
                 }
-                return new[] { new ManagementObject(properties) };
+                return new ManagementObjectCollection(new ManagementObject(properties));
             }
         }
+
+        public void Dispose() { }
     }
 
-    public class ManagementObject
+    public class ManagementObjectCollection : IEnumerable, IDisposable
+    {
+        private readonly ManagementObject[] _objects;
+
+        internal ManagementObjectCollection(params ManagementObject[] objects)
+        {
+            _objects = objects;
+        }
+
+        public IEnumerator GetEnumerator() => _objects.GetEnumerator();
+
+        public void Dispose() { }
+    }
+
+    public class ManagementObject : IDisposable
     {
         private readonly Dictionary<string, object> _properties;
 
@@ -53,5 +70,7 @@ namespace System.Management
         }
 
         public object this[string propertyName] => _properties[propertyName];
+
+        public void Dispose() { }
     }
 }
