@@ -39,24 +39,33 @@ namespace Torritix.Obviria.UserActivityMonitor
                     return false;
                 }
 
+                using (explorer)
                 using (var imp = ImpersonationContext.From(explorer).Impersonate())
                 {
                     var devices = GetSoundDevices();
                     var sessions = GetSessions(devices);
 
-                    foreach (AudioSessionControl2 audioSession in sessions)
+                    try
                     {
-                        // Lowercased so the lowercase names in MEETING_APPLICATION match
-                        // regardless of case.
-                        string sessionInstantID = audioSession.SessionIdentifier.ToLowerInvariant();
-                        // A session counts only while it is active; an open but idle meeting app
-                        // does not block.
-                        if (!string.IsNullOrEmpty(sessionInstantID) && 
-                            audioSession.SessionState == AudioSessionState.AudioSessionStateActive &&
-                            MEETING_APPLICATION.Any(app => sessionInstantID.Contains(app)))
+                        foreach (AudioSessionControl2 audioSession in sessions)
                         {
-                            return true;
+                            // Lowercased so the lowercase names in MEETING_APPLICATION match
+                            // regardless of case.
+                            string sessionInstantID = audioSession.SessionIdentifier.ToLowerInvariant();
+                            // A session counts only while it is active; an open but idle meeting app
+                            // does not block.
+                            if (!string.IsNullOrEmpty(sessionInstantID) && 
+                                audioSession.SessionState == AudioSessionState.AudioSessionStateActive &&
+                                MEETING_APPLICATION.Any(app => sessionInstantID.Contains(app)))
+                            {
+                                return true;
+                            }
                         }
+                    }
+                    finally
+                    {
+                        sessions.ForEach(session => session.Dispose());
+                        devices.ForEach(device => device.Dispose());
                     }
                 }
                 return false;
@@ -122,11 +131,16 @@ namespace Torritix.Obviria.UserActivityMonitor
                             foreach (var session in sessionEnumerator)
                             {
                                 var session2 = session.QueryInterface<AudioSessionControl2>();
+                                session.Dispose();
                                 // System sound sessions never belong to a meeting application, so
                                 // they are dropped.
                                 if (!session2.IsSystemSoundSession)
                                 {
                                     audioSessions.Add(session2);
+                                }
+                                else
+                                {
+                                    session2.Dispose();
                                 }
                             }
                         }

@@ -106,9 +106,11 @@ namespace Torritix.Obviria.UserActivityMonitor.WindowsUpdate
                 {
                     DlStartCount = 1;
                     timestampStart = (DateTime)eventInstance.TimeCreated;
+                    eventInstance.Dispose();
 
-                    while (Reader.ReadEvent() != null)
+                    while ((eventInstance = Reader.ReadEvent()) != null)
                     {
+                        eventInstance.Dispose();
                         DlStartCount++;
                     }
                 }
@@ -120,8 +122,10 @@ namespace Torritix.Obviria.UserActivityMonitor.WindowsUpdate
                     {
                         DlEndCount = 1;
                         timestampEnd = (DateTime)eventInstanceEnd.TimeCreated;
-                        while (ReaderEnd.ReadEvent() != null)
+                        eventInstanceEnd.Dispose();
+                        while ((eventInstanceEnd = ReaderEnd.ReadEvent()) != null)
                         {
+                            eventInstanceEnd.Dispose();
                             DlEndCount++;
                         }
                     }
@@ -223,17 +227,21 @@ namespace Torritix.Obviria.UserActivityMonitor.WindowsUpdate
         /// <returns></returns>
         public bool IsWindowsServiceRunning()
         {
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher($"SELECT {ServiceState}, {ServiceStartMode} FROM Win32_Service WHERE Name='{ServiceName}'");
             try
             {
-                foreach (ManagementObject obj in searcher.Get())
+                using (ManagementObjectSearcher searcher = new ManagementObjectSearcher($"SELECT {ServiceState}, {ServiceStartMode} FROM Win32_Service WHERE Name='{ServiceName}'"))
+                using (ManagementObjectCollection services = searcher.Get())
                 {
-                    string startType = obj[ServiceStartMode].ToString();
-                    string state = obj[ServiceState].ToString();
-                    // A running service whose start mode is Disabled is not counted.
-                    if (startType != Disabled && state == Running)
+                    foreach (ManagementObject obj in services)
                     {
-                        return true;
+                        string startType = obj[ServiceStartMode].ToString();
+                        string state = obj[ServiceState].ToString();
+                        obj.Dispose();
+                        // A running service whose start mode is Disabled is not counted.
+                        if (startType != Disabled && state == Running)
+                        {
+                            return true;
+                        }
                     }
                 }
             }
@@ -251,29 +259,33 @@ namespace Torritix.Obviria.UserActivityMonitor.WindowsUpdate
         /// <returns></returns>
         public DateTime FindLastServiceStartTime()
         {
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher($"SELECT {ProcessId} FROM Win32_Service WHERE Name='{ServiceName}'");
-            DateTime serviceStartTime = DateTime.MinValue;
-            foreach (ManagementObject obj in searcher.Get().Cast<ManagementObject>())
+            using (ManagementObjectSearcher searcher = new ManagementObjectSearcher($"SELECT {ProcessId} FROM Win32_Service WHERE Name='{ServiceName}'"))
+            using (ManagementObjectCollection services = searcher.Get())
             {
-                // A process id of 0 means the service is not running in a process.
-                uint pid = (uint)obj[ProcessId];
-                if (pid == 0)
+                DateTime serviceStartTime = DateTime.MinValue;
+                foreach (ManagementObject obj in services.Cast<ManagementObject>())
                 {
-                    return serviceStartTime;
+                    // A process id of 0 means the service is not running in a process.
+                    uint pid = (uint)obj[ProcessId];
+                    obj.Dispose();
+                    if (pid == 0)
+                    {
+                        return serviceStartTime;
+                    }
+                    try
+                    {
+                        // If the process has exited or access is denied, MinValue is kept.
+                        serviceStartTime = Process.GetProcessById((int)pid).StartTime;
+                    }
+                    catch (ArgumentException)
+                    {
+                    }
+                    catch (System.ComponentModel.Win32Exception)
+                    {
+                    }
                 }
-                try
-                {
-                    // If the process has exited or access is denied, MinValue is kept.
-                    serviceStartTime = Process.GetProcessById((int)pid).StartTime;
-                }
-                catch (ArgumentException)
-                {
-                }
-                catch (System.ComponentModel.Win32Exception)
-                {
-                }
+                return serviceStartTime;
             }
-            return serviceStartTime;
         }
 
         /// <summary>
