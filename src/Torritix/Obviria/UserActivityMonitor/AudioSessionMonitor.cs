@@ -161,7 +161,7 @@ namespace Torritix.Obviria.UserActivityMonitor
         /// <returns>The Bool True or False.</returns>
         private static bool IsAudioDriverInstalling()
         {
-            return (bool)Torritix.Obviria.ServiceShell.Configuration.ServiceCfg.UpdateScheduler.IsAudioInstallationRunning;
+            return Torritix.Obviria.ServiceShell.Configuration.ServiceCfg.UpdateScheduler.IsAudioInstallationRunning;
         }
     }
 }

@@ -93,8 +93,7 @@ namespace Torritix.Obviria.UserActivityMonitor
             if (isForceUpdate)
             {
                 _Logger.Info("Skipping UserActivity due to a ForceUpdate");
-                // The cast is a no-op because the value is already a DownloadResultCode.
-                extensibleDownloadResultCode = (DownloadResultCode)DownloadResultCode.UnknownError;
+                extensibleDownloadResultCode = DownloadResultCode.UnknownError;
                 return false;
             }
             var windowsUpdateMonitor = new WindowsUpdateMonitor();
@@ -108,7 +107,7 @@ namespace Torritix.Obviria.UserActivityMonitor
                 extensibleDownloadResultCode = DownloadResultCode.UserActivityWindowsUpdate;
                 return true;
             }
-            extensibleDownloadResultCode = (DownloadResultCode)DownloadResultCode.UnknownError;
+            extensibleDownloadResultCode = DownloadResultCode.UnknownError;
             return false;
         }
 
@@ -178,7 +177,7 @@ namespace Torritix.Obviria.UserActivityMonitor
         {
             ServiceStateMonitor.ServiceStates cuurentServiceStatus = StateMonitorFactory.GetInstance().CurrentServiceState;
             // A start-pending state counts as available, so notification may precede a full start.
-            return (cuurentServiceStatus == ServiceStateMonitor.ServiceStates.Running || cuurentServiceStatus == ServiceStateMonitor.ServiceStates.ServicePending) ? true : false;
+            return cuurentServiceStatus == ServiceStateMonitor.ServiceStates.Running || cuurentServiceStatus == ServiceStateMonitor.ServiceStates.ServicePending;
         }
 
         /// <summary>

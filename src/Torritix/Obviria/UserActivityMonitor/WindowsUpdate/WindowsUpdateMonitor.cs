@@ -6,7 +6,6 @@ using Torritix.Obviria.Logger;
 using System;
 using System.Diagnostics;
 using System.Diagnostics.Eventing.Reader;
-using System.Linq;
 using System.Management;
 using static UserActivityMonitor.WindowsUpdate.Constants;
 using static Torritix.Obviria.FrameworkCore.Storage.Registry;
@@ -263,7 +262,7 @@ namespace Torritix.Obviria.UserActivityMonitor.WindowsUpdate
             using (ManagementObjectCollection services = searcher.Get())
             {
                 DateTime serviceStartTime = DateTime.MinValue;
-                foreach (ManagementObject obj in services.Cast<ManagementObject>())
+                foreach (ManagementObject obj in services)
                 {
                     // A process id of 0 means the service is not running in a process.
                     uint pid = (uint)obj[ProcessId];

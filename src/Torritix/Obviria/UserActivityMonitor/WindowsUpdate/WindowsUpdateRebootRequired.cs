@@ -18,7 +18,7 @@ namespace Torritix.Obviria.UserActivityMonitor.WindowsUpdate
             try
             {
                 // 1 indicates reboot is required for the update, 0 otherwise
-                return (int)_ConfigHandler.Get<int>(0, updateId, nameof(IsWindowsUpdateRebootRequired)) == 1;
+                return _ConfigHandler.Get<int>(0, updateId, nameof(IsWindowsUpdateRebootRequired)) == 1;
             }
             catch (Exception)
             {
