@@ -51,12 +51,12 @@ namespace Torritix.Obviria.UserActivityMonitor
                         {
                             // Lowercased so the lowercase names in MEETING_APPLICATION match
                             // regardless of case.
-                            string sessionInstantID = audioSession.SessionIdentifier.ToLowerInvariant();
+                            string sessionIdentifier = audioSession.SessionIdentifier.ToLowerInvariant();
                             // A session counts only while it is active; an open but idle meeting app
                             // does not block.
-                            if (!string.IsNullOrEmpty(sessionInstantID) && 
+                            if (!string.IsNullOrEmpty(sessionIdentifier) && 
                                 audioSession.SessionState == AudioSessionState.AudioSessionStateActive &&
-                                MEETING_APPLICATION.Any(app => sessionInstantID.Contains(app)))
+                                MEETING_APPLICATION.Any(app => sessionIdentifier.Contains(app)))
                             {
                                 return true;
                             }

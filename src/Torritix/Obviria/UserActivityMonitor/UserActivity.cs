@@ -175,9 +175,9 @@ namespace Torritix.Obviria.UserActivityMonitor
         /// </summary>
         public bool IsServiceAvailable()
         {
-            ServiceStateMonitor.ServiceStates cuurentServiceStatus = StateMonitorFactory.GetInstance().CurrentServiceState;
+            ServiceStateMonitor.ServiceStates currentServiceStatus = StateMonitorFactory.GetInstance().CurrentServiceState;
             // A start-pending state counts as available, so notification may precede a full start.
-            return cuurentServiceStatus == ServiceStateMonitor.ServiceStates.Running || cuurentServiceStatus == ServiceStateMonitor.ServiceStates.ServicePending;
+            return currentServiceStatus == ServiceStateMonitor.ServiceStates.Running || currentServiceStatus == ServiceStateMonitor.ServiceStates.ServicePending;
         }
 
         /// <summary>

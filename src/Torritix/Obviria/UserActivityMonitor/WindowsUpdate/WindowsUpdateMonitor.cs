@@ -90,9 +90,9 @@ namespace Torritix.Obviria.UserActivityMonitor.WindowsUpdate
             string eventsCompletedOrFailedQuery = $"*[System/Provider/@Name='{ProviderName}']" +
                                                 $"[System/EventID='{DownloadingCompleted}' or System/EventID='{DownloadingFailed}']" +
                                                 $"[System/TimeCreated/@SystemTime > '{serviceStartTime.ToUniversalTime().ToString("o")}']";
-            EventLogQuery eventsCompletedOrFailedQuery1 = new EventLogQuery(WindowsUpdateClientLogName, PathType.LogName, eventsCompletedOrFailedQuery);
+            EventLogQuery eventsCompletedOrFailedLogQuery = new EventLogQuery(WindowsUpdateClientLogName, PathType.LogName, eventsCompletedOrFailedQuery);
             eventsQuery.ReverseDirection = true;
-            eventsCompletedOrFailedQuery1.ReverseDirection = true;
+            eventsCompletedOrFailedLogQuery.ReverseDirection = true;
             using (EventLogReader Reader = new EventLogReader(eventsQuery))
             {
 
@@ -113,7 +113,7 @@ namespace Torritix.Obviria.UserActivityMonitor.WindowsUpdate
                         DlStartCount++;
                     }
                 }
-                using (EventLogReader ReaderEnd = new EventLogReader(eventsCompletedOrFailedQuery1))
+                using (EventLogReader ReaderEnd = new EventLogReader(eventsCompletedOrFailedLogQuery))
                 {
                     int DlEndCount = 0;
                     EventRecord eventInstanceEnd = ReaderEnd.ReadEvent();
@@ -152,10 +152,9 @@ namespace Torritix.Obviria.UserActivityMonitor.WindowsUpdate
                 return false;
             }
 
-            string eventTypeCompleted = ProviderName;
             // Started, completed and failed events come from one query, and only the newest one is
             // inspected.
-            string eventQuery = $"*[System/Provider/@Name='{eventTypeCompleted}']" +
+            string eventQuery = $"*[System/Provider/@Name='{ProviderName}']" +
                     $"[System/EventID='{InstallationCompleted}' or System/EventID='{InstallationStarted}' or System/EventID='{InstallationFailed}']" +
                     $"[System/TimeCreated/@SystemTime > '{serviceStartTime.ToUniversalTime().ToString("o")}']";
             EventLogQuery eventsQuery = new EventLogQuery(global::UserActivityMonitor.WindowsUpdate.Constants.System, PathType.LogName, eventQuery);
